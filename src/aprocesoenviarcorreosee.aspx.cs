@@ -5,7 +5,6 @@ using System.Threading;
 using System.Data;
 using GeneXus.Configuration;
 using GeneXus.Http;
-using System.Web.SessionState;
 using System.Xml.Serialization;
 using GeneXus.Application;
 using GeneXus.Cryptography;

@@ -3,7 +3,6 @@ using System.Web;
 using System.Threading;
 using GeneXus.Configuration;
 using GeneXus.Http;
-using System.Web.SessionState;
 using System.Xml.Serialization;
 using GeneXus.Application;
 using GeneXus.Cryptography;
