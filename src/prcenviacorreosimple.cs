@@ -98,12 +98,11 @@ namespace GeneXus.Programs {
          cleanup();
       }
 
+      /// <summary>
+      /// The caller's context stays open: its connections are the caller's to close.
+      /// </summary>
       public void cleanup( )
       {
-         if ( IsMain )
-         {
-            context.CloseConnections();
-         }
          exitApplication();
       }
 
