@@ -14,11 +14,12 @@ sealed class Site : IDisposable
 {
    public readonly string Folder = Directory.CreateTempSubdirectory().FullName;
    public readonly string Settings;
+   readonly string database;
    public readonly SimpleSmtpServer Smtp = Configuration.Configure().WithAddress(IPAddress.Loopback).WithRandomPort().Build();
 
    public Site()
    {
-      string database = Path.Combine(Folder, "mail.db");
+      database = Path.Combine(Folder, "mail.db");
       Settings = Path.Combine(Folder, "settings.config");
       File.WriteAllText(Settings, $"<settings><datastore name=\"Default\" connection=\"Data Source={database}\" /><datastore name=\"CouldAPP\" connection=\"Data Source={database}\" /></settings>");
       Config.ConfigFileName = Settings;
@@ -31,12 +32,18 @@ sealed class Site : IDisposable
 
    public void Exec(string sql, params object[] values)
    {
-      using SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(Folder, "mail.db"));
-      connection.Open();
+      using SqliteConnection connection = Open();
       using SqliteCommand command = new SqliteCommand(sql, connection);
       for (int i = 0; i < values.Length; i++)
          command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
       command.ExecuteNonQuery();
+   }
+
+   SqliteConnection Open()
+   {
+      SqliteConnection connection = new SqliteConnection("Data Source=" + database);
+      connection.Open();
+      return connection;
    }
 
    public void Parameter(string code, string value) => Exec("INSERT OR REPLACE INTO Parametros VALUES (@p0, @p1)", code, value);
@@ -55,8 +62,7 @@ sealed class Site : IDisposable
    // Processed flag, error flag, error text and send time of one message.
    public (long processed, long failed, string error, string sent) Row(long company, long id)
    {
-      using SqliteConnection connection = new SqliteConnection("Data Source=" + Path.Combine(Folder, "mail.db"));
-      connection.Open();
+      using SqliteConnection connection = Open();
       using SqliteCommand command = new SqliteCommand("SELECT MailMensajeProcesado, MailMensajeErrorBool, MailMensajeError, MailMensajeFechaHoraEnvio FROM MailMensaje WHERE EmpresaId = @p0 AND MailMensajeId = @p1", connection);
       command.Parameters.AddWithValue("@p0", company);
       command.Parameters.AddWithValue("@p1", id);
