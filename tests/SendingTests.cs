@@ -100,6 +100,21 @@ public class SendingTests
    }
 
    [Fact]
+   public void Mail_queued_by_another_writer_while_sending_does_not_stop_the_outcomes_being_recorded()
+   {
+      using Site site = CompaniesOnOneServer();
+      site.Message(1, 1);
+      site.Message(1, 2);
+      int queued = 10;
+      site.Smtp.MessageReceived += (sender, received) => site.Message(2, queued++);
+
+      Assert.Equal(0, site.Main("20100"));
+
+      Assert.Equal((1L, 0L), (site.Row(1, 1).processed, site.Row(1, 1).failed));
+      Assert.Equal((1L, 0L), (site.Row(1, 2).processed, site.Row(1, 2).failed));
+   }
+
+   [Fact]
    public void Submitting_queues_the_same_work()
    {
       using Site site = CompaniesOnOneServer();

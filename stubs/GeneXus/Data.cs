@@ -2,6 +2,7 @@
 // binds its parameters, over Microsoft.Data.Sqlite. Columns and parameters are numbered from 1.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Microsoft.Data.Sqlite;
 
@@ -34,28 +35,29 @@ namespace GeneXus.Data
 
    internal class FieldGetter : IFieldGetter
    {
-      private readonly SqliteDataReader reader;
+      private readonly Object[] row;
 
-      internal FieldGetter( SqliteDataReader reader ) { this.reader = reader; }
+      // row: the values of one row as SQLite gives them, read before the procedure handles it.
+      internal FieldGetter( Object[] row ) { this.row = row; }
 
-      private bool isNull( int id ) => reader.IsDBNull( id - 1 );
+      private bool isNull( int id ) => row[id - 1] is DBNull;
 
-      public long getLong( int id ) => isNull( id ) ? 0 : reader.GetInt64( id - 1 );
+      public long getLong( int id ) => isNull( id ) ? 0 : Convert.ToInt64( row[id - 1], CultureInfo.InvariantCulture );
 
-      public short getShort( int id ) => isNull( id ) ? (short)0 : reader.GetInt16( id - 1 );
+      public short getShort( int id ) => isNull( id ) ? (short)0 : Convert.ToInt16( row[id - 1], CultureInfo.InvariantCulture );
 
-      public string getVarchar( int id ) => isNull( id ) ? "" : reader.GetString( id - 1 );
+      public string getVarchar( int id ) => isNull( id ) ? "" : Convert.ToString( row[id - 1], CultureInfo.InvariantCulture );
 
       // A fixed-length column comes back blank-padded to its size.
       public string getString( int id, int size ) => getVarchar( id ).PadRight( size );
 
-      public DateTime getGXDateTime( int id ) => isNull( id ) ? DateTime.MinValue : reader.GetDateTime( id - 1 );
+      public DateTime getGXDateTime( int id ) => isNull( id ) ? DateTime.MinValue : Convert.ToDateTime( row[id - 1], CultureInfo.InvariantCulture );
 
       // The blob is written to a file of its own, whose path is the value; the caller names the copy.
       public string getBLOBFile( int id, string fileType, string fileName )
       {
          string path = Path.GetTempFileName( );
-         File.WriteAllBytes( path, isNull( id ) ? Array.Empty<byte>( ) : reader.GetFieldValue<byte[]>( id - 1 ) );
+         File.WriteAllBytes( path, isNull( id ) ? Array.Empty<byte>( ) : (byte[])row[id - 1] );
          return path;
       }
    }

@@ -34,7 +34,8 @@ namespace GeneXus.Data.NTier
       public void SetUpdated( string table ) { }
    }
 
-   // One connection, opened on first use, with a transaction open on it until commit or close.
+   // One connection, opened on first use. A write opens a transaction on it, which holds the write
+   // lock until commit or close; reads outside one see what is committed.
    public class GxDataStore : IGxDataStore
    {
       internal readonly string ConnectionString;
@@ -45,21 +46,21 @@ namespace GeneXus.Data.NTier
 
       internal GxDataStore( string connectionString ) { ConnectionString = connectionString; }
 
-      internal SqliteCommand CreateCommand( string statement )
+      internal SqliteCommand CreateCommand( string statement, bool write )
       {
          if ( connection == null )
          {
             connection = new SqliteConnection( ConnectionString );
             connection.Open( );
-            // Write-ahead logging lets one context write while another, such as the batch waiting
-            // on the web page, still holds its read transaction.
+            // Write-ahead logging lets one context read while another writes.
             using ( SqliteCommand wal = connection.CreateCommand( ) )
             {
                wal.CommandText = "PRAGMA journal_mode=WAL";
                wal.ExecuteNonQuery( );
             }
          }
-         transaction ??= connection.BeginTransaction( deferred: true );
+         if ( write )
+            transaction ??= connection.BeginTransaction( deferred: false );
          SqliteCommand command = connection.CreateCommand( );
          command.Transaction = transaction;
          command.CommandText = statement;
@@ -117,7 +118,7 @@ namespace GeneXus.Data.NTier
    {
       internal readonly CursorDef Def;
       internal SqliteCommand Command;
-      internal SqliteDataReader Reader;
+      internal Queue<Object[]> Rows;
       internal int Status;
 
       protected Cursor( CursorDef def ) { Def = def; }
@@ -126,9 +127,8 @@ namespace GeneXus.Data.NTier
 
       internal void Close( )
       {
-         Reader?.Dispose( );
          Command?.Dispose( );
-         Reader = null;
+         Rows = null;
          Command = null;
       }
    }
@@ -137,7 +137,19 @@ namespace GeneXus.Data.NTier
    {
       public ForEachCursor( CursorDef def ) : base( def ) { }
 
-      internal override void Open( ) => Reader = Command.ExecuteReader( );
+      // The rows are read at once, so that no statement stays open, on an older snapshot of the
+      // database, while the procedure writes.
+      internal override void Open( )
+      {
+         Rows = new Queue<Object[]>( );
+         using ( SqliteDataReader reader = Command.ExecuteReader( ) )
+            while ( reader.Read( ) )
+            {
+               Object[] row = new Object[reader.FieldCount];
+               reader.GetValues( row );
+               Rows.Enqueue( row );
+            }
+      }
    }
 
    public class UpdateCursor : Cursor
@@ -203,20 +215,20 @@ namespace GeneXus.Data.NTier
             if ( skipFlags[i] == 0 )
                names.Add( (string)((Object[])current.Def.ParmBinds[i])[0] );
          current.Close( );
-         current.Command = ((GxDataStore)context.GetDataStore( "Default" )).CreateCommand( ForSqlite( statement ) );
+         current.Command = ((GxDataStore)context.GetDataStore( "Default" )).CreateCommand( ForSqlite( statement ), current is UpdateCursor );
          helper.setParameters( cursor, new FieldSetter( current.Command, names ), parms );
          current.Open( );
-         if ( current.Reader != null )
+         if ( current.Rows != null )
             readNext( cursor );
       }
 
       public void readNext( int cursor )
       {
          Cursor current = (Cursor)cursors[cursor];
-         if ( current.Reader.Read( ) )
+         if ( current.Rows.Count > 0 )
          {
             current.Status = 0;
-            helper.getResults( cursor, new FieldGetter( current.Reader ), buffers[cursor] );
+            helper.getResults( cursor, new FieldGetter( current.Rows.Dequeue( ) ), buffers[cursor] );
          }
          else
             current.Status = EndOfData;
