@@ -170,10 +170,14 @@ namespace GeneXus.Programs {
                   A288MailMensajeProcesado = P000Y4_A288MailMensajeProcesado[0];
                   A287MailMensajeEntradaSalida = P000Y4_A287MailMensajeEntradaSalida[0];
                   A282MailMensajeId = P000Y4_A282MailMensajeId[0];
-                  // errorMsg and error are overwritten by each company's call, so after the loop
-                  // they hold only the last company's result.
-                  new prcenviacorreosimple(context ).execute(  A1EmpresaId,  0, out  AV27errorMsg, out  AV26error) ;
-                  Console.WriteLine(AV27errorMsg);
+                  // A company's failure is kept: a later company that sends does not clear it.
+                  new prcenviacorreosimple(context ).execute(  A1EmpresaId,  0, out  GXt_char1, out  GXt_boolean2) ;
+                  Console.WriteLine(GXt_char1);
+                  if ( GXt_boolean2 )
+                  {
+                     AV27errorMsg = GXt_char1;
+                     AV26error = true;
+                  }
                   /* Exiting from a For First loop. */
                   if (true) break;
                }
@@ -248,6 +252,7 @@ namespace GeneXus.Programs {
       private string A287MailMensajeEntradaSalida ;
       private DateTime Gx_date ;
       private bool AV26error ;
+      private bool GXt_boolean2 ;
       private string AV33EjecutarProcesosIndependientes ;
       private string AV34REEnviaMails ;
       private string AV27errorMsg ;

@@ -100,6 +100,20 @@ public class SendingTests
    }
 
    [Fact]
+   public void An_earlier_companys_failure_is_still_returned_when_a_later_company_sends()
+   {
+      using Site site = CompaniesOnOneServer();
+      site.Message(1, 1, to: "no es un correo");
+      site.Message(2, 1);
+
+      new prcenviacorreo().execute(0, out string errorMsg, out bool error);
+
+      Assert.True(error);
+      Assert.Equal(site.Row(1, 1).error, errorMsg);
+      Assert.Equal((1L, 0L), (site.Row(2, 1).processed, site.Row(2, 1).failed));
+   }
+
+   [Fact]
    public void Mail_queued_by_another_writer_while_sending_does_not_stop_the_outcomes_being_recorded()
    {
       using Site site = CompaniesOnOneServer();
