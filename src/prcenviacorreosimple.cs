@@ -64,8 +64,8 @@ namespace GeneXus.Programs {
                   while ( (pr_default.getStatus(1) != 101) )
                   {
                      // Each attachment is taken from where prccrearadjuntos copied it: folder, then
-                     // name and type.
-                     AV20mensaje.Attachments.Add( new System.Net.Mail.Attachment( AV17directorioAdjuntos + System.IO.Path.GetFileName( StringUtil.Trim( P00EC3_A293MailMensajeBodyAttachmentFileN[0]) + StringUtil.Trim( P00EC3_A294MailMensajeBodyAttachmentFileT[0]))));
+                     // name and type, a relative folder from the program's folder as GxFile takes it.
+                     AV20mensaje.Attachments.Add( new System.Net.Mail.Attachment( System.IO.Path.Combine( context.GetPhysicalPath(), AV17directorioAdjuntos + System.IO.Path.GetFileName( StringUtil.Trim( P00EC3_A293MailMensajeBodyAttachmentFileN[0]) + StringUtil.Trim( P00EC3_A294MailMensajeBodyAttachmentFileT[0])))));
                      pr_default.readNext(1);
                   }
                   pr_default.close(1);

@@ -23,9 +23,18 @@ public class SendingTests
       site.Message(1, 2, processed: 1);
       site.Message(1, 3, direction: "E");
       site.Message(2, 1);
+      // A relative folder is taken from the program's folder, wherever the batch is started.
+      string folder = "adjuntos-" + Path.GetFileName(site.Folder);
+      Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, folder));
+      site.Parameter("MAILCARPETAENVIOADJUNTOS", folder + "/");
+      string started = Directory.GetCurrentDirectory();
+      Directory.SetCurrentDirectory(site.Folder);
       DateTime before = DateTime.Now.AddSeconds(-1);
 
-      Assert.Equal(0, site.Main("20100"));
+      int exit = site.Main("20100");
+      Directory.SetCurrentDirectory(started);
+      Directory.Delete(Path.Combine(AppContext.BaseDirectory, folder), true);
+      Assert.Equal(0, exit);
 
       MimeMessage mail = Assert.Single(site.Received());
       Assert.Equal("cliente@correo.pe", mail.To.Mailboxes.Single().Address);
