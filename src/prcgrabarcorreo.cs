@@ -10,65 +10,6 @@ using GeneXus.Web;
 using GeneXus.Http;
 using GeneXus.Http.Server;
 namespace GeneXus.Programs {
-   /// <summary>
-   /// Data access for reading one general parameter by code; reads use NOLOCK, so uncommitted
-   /// values may be returned.
-   /// </summary>
-   public class prcgetparm__default : DataStoreHelperBase, IDataStoreHelper
-   {
-      public ICursor[] getCursors( )
-      {
-         cursorDefinitions();
-         return new Cursor[] {
-          new ForEachCursor(def[0])};
-      }
-
-      private static CursorDef[] def;
-      private void cursorDefinitions( )
-      {
-         // The cursor definitions are static and built once, on first use, then shared by every
-         // instance.
-         if ( def == null )
-         {
-            Object[] prmP000G2;
-            prmP000G2 = new Object[] {
-            new Object[] {"@AV8parametroCode",SqlDbType.VarChar,40,0}
-            };
-            def= new CursorDef[] {
-                new CursorDef("P000G2", "SELECT [ParametroCode], [ParametroValor] FROM [Parametros] WITH (NOLOCK) WHERE [ParametroCode] = @AV8parametroCode ORDER BY [ParametroCode] ",false, GxErrorMask.GX_NOMASK | GxErrorMask.GX_MASKLOOPLOCK, false, this,prmP000G2, 1,0,false,true )
-            };
-         }
-      }
-
-      public void getResults( int cursor ,
-                              IFieldGetter rslt ,
-                              Object[] buf )
-      {
-         switch ( cursor )
-         {
-               case 0 :
-                  ((string[]) buf[0])[0] = rslt.getVarchar(1);
-                  ((string[]) buf[1])[0] = rslt.getVarchar(2);
-                  break;
-         }
-      }
-
-      public void setParameters( int cursor ,
-                                 IFieldSetter stmt ,
-                                 Object[] parms )
-      {
-         switch ( cursor )
-         {
-               case 0 :
-                  stmt.SetParameter(1, (string)parms[0]);
-                  break;
-         }
-      }
-
-   }
-
-}
-namespace GeneXus.Programs {
    public class prcgrabarcorreo : GXProcedure
    {
       public prcgrabarcorreo( )
