@@ -156,7 +156,7 @@ namespace GeneXus.Programs {
          {
             AV12EmpresaId = 0;
          }
-         Console.WriteLine(StringUtil.Str( (decimal)(AV12EmpresaId), 18, 0));
+         Console.WriteLine(StringUtil.Str( AV12EmpresaId, 18, 0));
          GXt_char1 = "";
          new prcgetparm(context ).execute(  "CMD_CORREO", out  GXt_char1) ;
          // Only a value of exactly 1 sends in-process. Any other value, including an empty
@@ -183,7 +183,7 @@ namespace GeneXus.Programs {
                AV27HTTPClient.Port = (int)(NumberUtil.Val( AV28PUERTO, "."));
             }
             // Str pads to 18 characters, so Trim is needed: id 15 gives "?15".
-            AV20Parameters = "?" + StringUtil.Trim( StringUtil.Str( (decimal)(AV12EmpresaId), 18, 0));
+            AV20Parameters = "?" + StringUtil.Trim( StringUtil.Str( AV12EmpresaId, 18, 0));
             Console.WriteLine(AV20Parameters);
             // Neither the response status nor its body is read here.
             AV27HTTPClient.Execute("GET","MainEnviarCorreosEE.aspx"+AV20Parameters);

@@ -123,7 +123,7 @@ namespace GeneXus.Programs {
             new prcgetparm(context ).execute(  "EJEC_ENVIOMAILS_INDEPENDIENTES", out  GXt_char1) ;
             AV33EjecutarProcesosIndependientes = GXt_char1;
          }
-         GX_msglist.addItem("el parametro empresaid recibido es : "+StringUtil.Str( (decimal)(AV8EmpresaID), 18, 0));
+         GX_msglist.addItem("el parametro empresaid recibido es : "+StringUtil.Str( AV8EmpresaID, 18, 0));
          GXt_char1 = AV34REEnviaMails;
          new prcgetparm(context ).execute(  "RE_ENVIA_MAILS", out  GXt_char1) ;
          AV34REEnviaMails = GXt_char1;
@@ -147,7 +147,7 @@ namespace GeneXus.Programs {
             while ( (pr_default.getStatus(0) != 101) )
             {
                A1EmpresaId = P000Y2_A1EmpresaId[0];
-               Console.WriteLine("Empresa id recorrida "+StringUtil.Str( (decimal)(A1EmpresaId), 18, 0));
+               Console.WriteLine("Empresa id recorrida "+StringUtil.Str( A1EmpresaId, 18, 0));
                // The reset runs before the pending-message query, so messages that failed today
                // are picked up again in the same pass.
                if ( StringUtil.StrCmp(AV34REEnviaMails, "S") == 0 )
@@ -182,7 +182,7 @@ namespace GeneXus.Programs {
                   if (true) break;
                }
                pr_default.close(2);
-               Console.WriteLine("la empresa sigue siendo "+StringUtil.Str( (decimal)(A1EmpresaId), 18, 0));
+               Console.WriteLine("la empresa sigue siendo "+StringUtil.Str( A1EmpresaId, 18, 0));
                pr_default.readNext(0);
             }
             pr_default.close(0);

@@ -115,9 +115,9 @@ namespace GeneXus.Programs {
       private void executePrivate( )
       {
          System.Console.WriteLine( "actualizando correo");
-         System.Console.WriteLine( "de empresa = "+StringUtil.Str( (decimal)(AV9EmpresaID), 18, 0));
-         System.Console.WriteLine( "de MailMensajeId = "+StringUtil.Str( (decimal)(AV8MailMensajeId), 12, 0));
-         System.Console.WriteLine( "con mailMensajeProcesado = "+StringUtil.Str( (decimal)(AV12mailMensajeProcesado), 1, 0));
+         System.Console.WriteLine( "de empresa = "+StringUtil.Str( AV9EmpresaID, 18, 0));
+         System.Console.WriteLine( "de MailMensajeId = "+StringUtil.Str( AV8MailMensajeId, 12, 0));
+         System.Console.WriteLine( "con mailMensajeProcesado = "+StringUtil.Str( AV12mailMensajeProcesado, 1, 0));
          /* Using cursor P005G2 */
          pr_default.execute(0, new Object[] {AV9EmpresaID, AV8MailMensajeId});
          while ( (pr_default.getStatus(0) != 101) )
@@ -183,7 +183,7 @@ namespace GeneXus.Programs {
          P005G2_A288MailMensajeProcesado = new short[1] ;
          P005G2_A285MailMensajeFechaHoraEnvio = new DateTime[] {DateTime.MinValue} ;
          A307MailMensajeError = "";
-         A285MailMensajeFechaHoraEnvio = (DateTime)(DateTime.MinValue);
+         A285MailMensajeFechaHoraEnvio = DateTime.MinValue;
          // The buffer arrays are handed to the provider, which fills them in place on each fetch;
          // they must be created before this call and not replaced afterwards.
          pr_default = new DataStoreProvider(context, new prcgrabarcorreo__default(),

@@ -102,9 +102,9 @@ namespace GeneXus.Programs {
          AV10i = 1;
          while ( AV10i <= StringUtil.Len( AV9varchar100) )
          {
-            if ( ( StringUtil.StrCmp(StringUtil.Substring( AV9varchar100, (int)(AV10i), 1), StringUtil.Chr( 10)) != 0 ) && ( StringUtil.StrCmp(StringUtil.Substring( AV9varchar100, (int)(AV10i), 1), StringUtil.Chr( 13)) != 0 ) )
+            if ( ( StringUtil.StrCmp(StringUtil.Substring( AV9varchar100, AV10i, 1), StringUtil.Chr( 10)) != 0 ) && ( StringUtil.StrCmp(StringUtil.Substring( AV9varchar100, AV10i, 1), StringUtil.Chr( 13)) != 0 ) )
             {
-               AV8varchar = AV8varchar + StringUtil.Substring( AV9varchar100, (int)(AV10i), 1);
+               AV8varchar = AV8varchar + StringUtil.Substring( AV9varchar100, AV10i, 1);
             }
             AV10i = (short)(AV10i+1);
          }
