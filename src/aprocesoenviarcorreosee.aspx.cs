@@ -157,7 +157,6 @@ namespace GeneXus.Programs {
             AV12EmpresaId = 0;
          }
          Console.WriteLine(StringUtil.Str( AV12EmpresaId, 18, 0));
-         GXt_char1 = "";
          new prcgetparm(context ).execute(  "CMD_CORREO", out  GXt_char1) ;
          // Only a value of exactly 1 sends in-process. Any other value, including an empty
          // parameter, takes the HTTP route.
@@ -168,15 +167,11 @@ namespace GeneXus.Programs {
          }
          else
          {
-            GXt_char1 = "";
             new prcgetparm(context ).execute(  "BASEURL", out  GXt_char1) ;
             AV27HTTPClient.BaseURL = GXt_char1;
-            GXt_char1 = "";
             new prcgetparm(context ).execute(  "HOST", out  GXt_char1) ;
             AV27HTTPClient.Host = GXt_char1;
-            GXt_char1 = AV28PUERTO;
-            new prcgetparm(context ).execute(  "PUERTO", out  GXt_char1) ;
-            AV28PUERTO = GXt_char1;
+            new prcgetparm(context ).execute(  "PUERTO", out  AV28PUERTO) ;
             // The port is set only when PUERTO is not blank; otherwise the client's default stays.
             if ( ! String.IsNullOrEmpty(StringUtil.RTrim( AV28PUERTO)) )
             {

@@ -94,11 +94,9 @@ namespace GeneXus.Programs
 
 		void executePrivate( )
 		{
-			GXt_char1 = AV11directorioAdjuntos;
 			// The target folder comes from the MAILCARPETAENVIOADJUNTOS parameter. It is read
 			// before any cursor is opened because every file path is built from it.
-			new prcgetparm(context ).execute( "MAILCARPETAENVIOADJUNTOS", out  GXt_char1) ;
-			AV11directorioAdjuntos = GXt_char1;
+			new prcgetparm(context ).execute( "MAILCARPETAENVIOADJUNTOS", out  AV11directorioAdjuntos) ;
 			/* Using cursor P006X2 */
 			pr_default.execute(0, new Object[] {AV8EmpresaId, AV9MailMensajeId});
 			// Status 101 marks the end of the cursor. If the message does not exist, neither loop
@@ -156,7 +154,6 @@ namespace GeneXus.Programs
 		public override void initialize( )
 		{
 			AV11directorioAdjuntos = "";
-			GXt_char1 = "";
 			scmdbuf = "";
 			P006X2_A282MailMensajeId = new long[1] ;
 			P006X2_A1EmpresaId = new long[1] ;
@@ -192,7 +189,6 @@ namespace GeneXus.Programs
 		private long A282MailMensajeId ;
 		private long A1EmpresaId ;
 		private long A291MailMensajeBodyAttachmentId ;
-		private String GXt_char1 ;
 		private IGxDataStore dsCouldAPP ;
 		private IGxDataStore dsDefault ;
 		private IDataStoreProvider pr_default ;

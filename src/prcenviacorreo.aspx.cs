@@ -114,19 +114,13 @@ namespace GeneXus.Programs {
          // The effective flag is "S" only when both EJEC_PROC_INDEPENDIENTES and
          // EJEC_ENVIOMAILS_INDEPENDIENTES are "S". If the first is anything else, its own value is
          // kept.
-         GXt_char1 = AV33EjecutarProcesosIndependientes;
-         new prcgetparm(context ).execute(  "EJEC_PROC_INDEPENDIENTES", out  GXt_char1) ;
-         AV33EjecutarProcesosIndependientes = GXt_char1;
+         new prcgetparm(context ).execute(  "EJEC_PROC_INDEPENDIENTES", out  AV33EjecutarProcesosIndependientes) ;
          if ( StringUtil.StrCmp(AV33EjecutarProcesosIndependientes, "S") == 0 )
          {
-            GXt_char1 = AV33EjecutarProcesosIndependientes;
-            new prcgetparm(context ).execute(  "EJEC_ENVIOMAILS_INDEPENDIENTES", out  GXt_char1) ;
-            AV33EjecutarProcesosIndependientes = GXt_char1;
+            new prcgetparm(context ).execute(  "EJEC_ENVIOMAILS_INDEPENDIENTES", out  AV33EjecutarProcesosIndependientes) ;
          }
          GX_msglist.addItem("el parametro empresaid recibido es : "+StringUtil.Str( AV8EmpresaID, 18, 0));
-         GXt_char1 = AV34REEnviaMails;
-         new prcgetparm(context ).execute(  "RE_ENVIA_MAILS", out  GXt_char1) ;
-         AV34REEnviaMails = GXt_char1;
+         new prcgetparm(context ).execute(  "RE_ENVIA_MAILS", out  AV34REEnviaMails) ;
          if ( ! AV26error )
          {
             Console.WriteLine("no hay error");
@@ -156,7 +150,6 @@ namespace GeneXus.Programs {
                   /* Using cursor P000Y3 */
                   pr_default.execute(1, new Object[] {A1EmpresaId, Gx_date});
                   pr_default.close(1);
-                  dsDefault.SmartCacheProvider.SetUpdated("MailMensaje");
                   dsDefault.SmartCacheProvider.SetUpdated("MailMensaje");
                   // Committed before sending, so the reset is kept even if the send that follows
                   // throws.
@@ -236,7 +229,6 @@ namespace GeneXus.Programs {
                }
             }
          );
-         Gx_date = DateTimeUtil.Today( context);
          Gx_date = DateTimeUtil.Today( context);
          /* GeneXus formulas. */
          context.Gx_err = 0;
